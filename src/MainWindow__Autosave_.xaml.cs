@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
-using ControlzEx.Theming;
 using Ionic.Zip;
 using System.IO;
 using System.Diagnostics;

@@ -1792,23 +1792,25 @@ namespace Automizer
                 var konfiguationsdialog2 = new job_konfig_then(Aufgabe);
 
                 // This maps Mode back to the action list index and is the inverse of BuildAufgabe.
-                // 4002 and 4003 both map to index 11, and ts_Unendlichanzeigen restores the +1.
-                if (Aufgabe.Mode < 1000) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = Aufgabe.Mode; }
+                // All notice modes (8, 9, 2002, 2003, 4002, 4003) map to index 10, and sb_Meldung
+                // and ts_Unendlichanzeigen restore which one it was.
+                if (Aufgabe.Mode == 8 || Aufgabe.Mode == 9) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 10; }
+                else if (Aufgabe.Mode < 1000) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = Aufgabe.Mode; }
                 else if (Aufgabe.Mode < 2000) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = Aufgabe.Mode - 1000; }
                 else if (Aufgabe.Mode == 2000 || Aufgabe.Mode == 3000) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 6; }
                 else if (Aufgabe.Mode == 2001 || Aufgabe.Mode == 3001) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 7; }
-                else if (Aufgabe.Mode == 2002 || Aufgabe.Mode == 3002 || Aufgabe.Mode == 2003 || Aufgabe.Mode == 3003) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 8; }
-                else if (Aufgabe.Mode == 4000) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 9; }
-                else if (Aufgabe.Mode == 4001) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 10; }
-                else if (Aufgabe.Mode == 4002) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 11; }
-                else if (Aufgabe.Mode == 4003) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 11; }
-                else if (Aufgabe.Mode == 4004) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 12; }
-                else if (Aufgabe.Mode == 4005) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 13; }
-                else if (Aufgabe.Mode == 4006) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 14; }
-                else if (Aufgabe.Mode == 4007) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 15; }
-                else if (Aufgabe.Mode == 4008) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 16; }
-                else if (Aufgabe.Mode == 4009) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 17; }
-                else if (Aufgabe.Mode == 4010) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 18; }
+                else if (Aufgabe.Mode == 2002 || Aufgabe.Mode == 3002 || Aufgabe.Mode == 2003 || Aufgabe.Mode == 3003) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 10; }
+                else if (Aufgabe.Mode == 4000) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 8; }
+                else if (Aufgabe.Mode == 4001) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 9; }
+                else if (Aufgabe.Mode == 4002) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 10; }
+                else if (Aufgabe.Mode == 4003) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 10; }
+                else if (Aufgabe.Mode == 4004) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 11; }
+                else if (Aufgabe.Mode == 4005) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 12; }
+                else if (Aufgabe.Mode == 4006) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 13; }
+                else if (Aufgabe.Mode == 4007) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 14; }
+                else if (Aufgabe.Mode == 4008) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 15; }
+                else if (Aufgabe.Mode == 4009) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 16; }
+                else if (Aufgabe.Mode == 4010) { konfiguationsdialog2.sb_AuswahlAktion.SelectedIndex = 17; }
 
                 // Modes 1000..1999 and 3000..3999 were saved with ts_Gaenderte off, so the toggle
                 // is restored to off.
@@ -1841,6 +1843,7 @@ namespace Automizer
                 // indefinitely.
                 konfiguationsdialog2.ts_Unendlichanzeigen.IsOn = (Aufgabe.Mode == 9) || (Aufgabe.Mode == 2003) || (Aufgabe.Mode == 4003);
                 konfiguationsdialog2.tb_ClipboardText.Text = Aufgabe.ClipboardText;
+                konfiguationsdialog2.tb_URL.Text = Aufgabe.URL;
                 konfiguationsdialog2.prg_Name1.Text = Aufgabe.Prg_Name;
                 konfiguationsdialog2.prg_Name.Text = Aufgabe.Prg_Name;
                 konfiguationsdialog2.prg_Paramter1.Text = Aufgabe.Prg_Parameter;

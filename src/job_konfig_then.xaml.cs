@@ -329,10 +329,10 @@ namespace Automizer
 
         private async void Button_Click(object sender, RoutedEventArgs e)
         {
-            // Indices refer to the position of the item in sb_AuswahlAktion. 0 to 9 are the first
-            // ten entries, from "file_copy" through "beep". Moving entries in the XAML changes
-            // which actions must have a source folder.
-            if (sb_AuswahlAktion.SelectedIndex >= 0 && sb_AuswahlAktion.SelectedIndex <= 9)
+            // Indices refer to the position of the item in sb_AuswahlAktion. 0 to 8 are the first
+            // nine entries, the file actions and "explorer", which read the source folder. Moving
+            // entries in the XAML changes which actions must have a source folder.
+            if (sb_AuswahlAktion.SelectedIndex >= 0 && sb_AuswahlAktion.SelectedIndex <= 8)
             {
                 if (tb_OrdnerOriginal.Text == "")
                 {

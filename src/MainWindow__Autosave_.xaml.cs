@@ -667,11 +667,14 @@ namespace Automizer
                     Boolean Ausfuehren = false;
                     if (job.TimerMode == 0)
                     {
-                        // Only TimerMode 0, which counts in minutes, is checked here. For example,
-                        // with Zuletzt 10:00 and Timer 15, the job first runs on the tick after
-                        // 10:15.
+                        // TimerMode 0, 1, 2 and 3 count in minutes, hours, days and months from
+                        // Zuletzt. For example, with Zuletzt 10:00 and Timer 15 in minutes, the
+                        // job first runs on the tick after 10:15.
                         if (jetzt > job.Zuletzt.AddMinutes(job.Timer)) Ausfuehren = true;
                     }
+                    else if (job.TimerMode == 1) { if (jetzt > job.Zuletzt.AddHours(job.Timer)) Ausfuehren = true; }
+                    else if (job.TimerMode == 2) { if (jetzt > job.Zuletzt.AddDays(job.Timer)) Ausfuehren = true; }
+                    else if (job.TimerMode == 3) { if (jetzt > job.Zuletzt.AddMonths(job.Timer)) Ausfuehren = true; }
                     Console.WriteLine(jetzt.ToString() + " " + job.Zuletzt.AddMinutes(job.Timer).ToString());
                     if (Ausfuehren)
                     {
@@ -854,6 +857,8 @@ namespace Automizer
             }
             else if (job.Mode >= 4000 && job.Mode < 5000)
             {
+                // A folder-change job acts only when BuildFileList finds a new or changed file.
+                if (job.IfMode == 0 && BuildFileList(new List<FileInfo>(), diSrc, job).Count == 0) return;
                 if (job.Mode == 4000)
                 {
                     Log("Starte Explorer");
@@ -1109,11 +1114,10 @@ namespace Automizer
             else if (job.Mode == 1 || job.Mode == 1001)  // Move
             {
                 job.Status = (LANG_DE ? "Verschiebe " + System.IO.Path.GetFileName(Quelldatei.FullName) : "move file " + System.IO.Path.GetFileName(Quelldatei.FullName));
-                // When a move is skipped because the target exists, ERROR stays false, so the
-                // source is still deleted below.
                 if (job.Option_Exists == 0 && System.IO.File.Exists(Zieldatei.FullName))
                 {
                     Log("skipping");
+                    return;
                 }
                 else if (job.Option_Exists == 1) FileCopy(Quelldatei, new System.IO.FileInfo(GetFreeFilename(Zieldatei.FullName)), job);
                 else FileCopy(Quelldatei, Zieldatei, job);
@@ -1716,9 +1720,9 @@ namespace Automizer
             {
                 Aufgabe.Info_If = "Alle " + Aufgabe.Timer.ToString();
                 if (Aufgabe.TimerMode == 0) { Aufgabe.Info_If += " Minuten"; }
-                else if (Aufgabe.TimerMode == 0) { Aufgabe.Info_If += " Stunden"; }
-                else if (Aufgabe.TimerMode == 0) { Aufgabe.Info_If += " Tage"; }
-                else if (Aufgabe.TimerMode == 0) { Aufgabe.Info_If += " Monate"; }
+                else if (Aufgabe.TimerMode == 1) { Aufgabe.Info_If += " Stunden"; }
+                else if (Aufgabe.TimerMode == 2) { Aufgabe.Info_If += " Tage"; }
+                else if (Aufgabe.TimerMode == 3) { Aufgabe.Info_If += " Monate"; }
                 Aufgabe.Info_Icon = "HourglassEndSolid";
             }
             else if (Aufgabe.IfMode == 3)

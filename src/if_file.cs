@@ -21,12 +21,13 @@ namespace Automizer
 
     public class TimerMode
     {
-        // Minuten, Stunden, Tage, Wochen, Monate
+        // Minuten, Stunden, Tage, Monate stehen in sb_TimerArt an Index 0 bis 3; Wochen bietet
+        // die Liste nicht an
         public const int minutes = 0;
-        public const int hours = 0;
-        public const int days = 0;
-        public const int weeks = 0;
-        public const int months = 0;
+        public const int hours = 1;
+        public const int days = 2;
+        public const int weeks = 4;
+        public const int months = 3;
     }
 
     public class if_file : INotifyPropertyChanged

@@ -21,7 +21,7 @@ namespace Automizer
 
         /// <summary>
         /// Static, so one watcher is shared by every job_konfig instance; each constructor adds
-        /// another UsbDeviceAdded handler to it and none is removed.
+        /// a UsbDeviceAdded handler to it and removes it again when its window closes.
         /// </summary>
         private static readonly IUsbEventWatcher usbEventWatcher = new UsbEventWatcher(true, false);
 
@@ -95,7 +95,7 @@ namespace Automizer
 
 
 
-            usbEventWatcher.UsbDeviceAdded += (_, device) =>
+            EventHandler<UsbDevice> usbDeviceAdded = (_, device) =>
             {
                 // Device events come from the watcher's thread, so UI access goes through the
                 // dispatcher.
@@ -115,6 +115,8 @@ namespace Automizer
                     
                 });
             };
+            usbEventWatcher.UsbDeviceAdded += usbDeviceAdded;
+            Closed += (_, e) => usbEventWatcher.UsbDeviceAdded -= usbDeviceAdded;
 
         }
 
@@ -273,8 +275,8 @@ namespace Automizer
         private void AddInclude_Click(object sender, RoutedEventArgs e)
         {
             string name = LANG_DE == true ? DialogManager.ShowModalInputExternal(this, "Text hinzufügen", "Bitte geben Sie einen Text an, der im Dateinamen enthalten sein muss. Sie können auch eine Dateiendung angeben, damit nur bestimmte Dateitypen berücksichtigt werden (Beispiel: .jpg für JPG Dateien). Groß-/Kleinschreibung wird nicht berücksichtigt.") : DialogManager.ShowModalInputExternal(this, "Add text", "Please enter text that must be included in the file name. You can also specify a file extension so that only certain file types are considered (Example: .jpg for JPG Files). Case is not considered.");
-            // An empty input is not added; duplicates are allowed.
-            if (name != "")
+            // An empty or cancelled (null) input is not added; duplicates are allowed.
+            if (!string.IsNullOrEmpty(name))
             {
                 this.lb_Include.Items.Add(name);
             }
@@ -291,7 +293,7 @@ namespace Automizer
         private void AddExclude_Click(object sender, RoutedEventArgs e)
         {
             string name = LANG_DE == true ? DialogManager.ShowModalInputExternal(this, "Text hinzufügen", "Bitte geben Sie einen Text an, der nicht im Dateinamen enthalten sein darf. Sie können auch eine Dateiendung angeben, damit bestimmte Dateitypen ausgeschlossen werden (Beispiel: .jpg für JPG Dateien). Groß-/Kleinschreibung wird nicht berücksichtigt.") : DialogManager.ShowModalInputExternal(this, "Add text", "Please enter text which may not be included in the file name. You can also specify a file extension to exclude file types (Example: .jpg for JPG Files). Case is not considered.");
-            if (name != "")
+            if (!string.IsNullOrEmpty(name))
             {
                 this.lb_Exclude.Items.Add(name);
             }

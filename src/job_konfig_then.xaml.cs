@@ -82,7 +82,7 @@ namespace Automizer
 
             if (ts_Gaenderte.IsOn)
             {
-                ausgabe = ausgabe + "seit der letzten Ausführung neue oder geänderte Dateien im Ordner " + tb_OrdnerOriginal + " ";
+                ausgabe = ausgabe + "seit der letzten Ausführung neue oder geänderte Dateien im Ordner " + tb_OrdnerOriginal.Text + " ";
             }
             else
             {
@@ -105,7 +105,7 @@ namespace Automizer
         /// </summary>
         private void SplitButton_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if ((sb_AuswahlAktion.SelectedItem as ListBoxItem).Name == null)
+            if ((sb_AuswahlAktion.SelectedItem as ListBoxItem)?.Name == null)
             {
                 System.Console.WriteLine("Error Selection");
                 return;

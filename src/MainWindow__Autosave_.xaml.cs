@@ -242,11 +242,13 @@ namespace Automizer
             {
                 try
                 {
-                    RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                    Assembly curAssembly = Assembly.GetExecutingAssembly();
-                    // The Run entry starts the program with the argument "autostart" at logon.
-                    rkApp.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
-                    curAssembly = null;
+                    using (RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                    {
+                        Assembly curAssembly = Assembly.GetExecutingAssembly();
+                        // The Run entry starts the program with the argument "autostart" at logon.
+                        rkApp.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
+                        curAssembly = null;
+                    }
                 }
                 catch { }
             }
@@ -255,12 +257,14 @@ namespace Automizer
                 try
                 {
 
-                    RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                    Assembly curAssembly = Assembly.GetExecutingAssembly();
-                    // If the value does not exist, DeleteValue throws, and the empty catch ignores
-                    // it.
-                    rkApp.DeleteValue(curAssembly.GetName().Name);
-                    curAssembly = null;
+                    using (RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                    {
+                        Assembly curAssembly = Assembly.GetExecutingAssembly();
+                        // If the value does not exist, DeleteValue throws, and the empty catch ignores
+                        // it.
+                        rkApp.DeleteValue(curAssembly.GetName().Name);
+                        curAssembly = null;
+                    }
                 }
                 catch { }
             }
@@ -391,8 +395,12 @@ namespace Automizer
             // cleared once it passes 300 lines.
             text = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + " " + text;
 
-            logdatei.Add(text);
-            if (logdatei.Count > 500) logdatei.RemoveAt(0);
+            // Workers, USB events and the Info dialog use the list from different threads.
+            lock (logdatei)
+            {
+                logdatei.Add(text);
+                if (logdatei.Count > 500) logdatei.RemoveAt(0);
+            }
 
             Console.WriteLine(text);
             if (wichtig)
@@ -487,6 +495,7 @@ namespace Automizer
                     {
                         Log("Aufgabe USB wird gestartet " + job.Name + " " + SerialNumber, true);
                         job.Status = (LANG_DE ? "Starte Aufgabe [USBDrive]" : "Running Task [USBDrive] ");
+                        ERROR = false;
 
                         await Task.Run(() =>
                         {
@@ -581,6 +590,7 @@ namespace Automizer
                 {
                     Log("Hotkey betätigt. Aufgabe " + job.Name + " gestartet", true);
                     job.Status = (LANG_DE ? "Starte Aufgabe [Hotkey]" : "Running Task [Hotekey] ");
+                    ERROR = false;
 
                     await Task.Run(() =>
                     {
@@ -701,6 +711,8 @@ namespace Automizer
                         }
                         Log("Aufgabe über Timer gestartet " + job.Name + " " + job.Ordner_Original, true);
                         job.Status = (LANG_DE ? "Starte Aufgabe [Timer]" : "Running Task [Timer] ");
+                        // As for folder jobs, an error from an earlier job must not block Zuletzt.
+                        ERROR = false;
 
                         await Task.Run(() =>
                         {
@@ -1011,12 +1023,15 @@ namespace Automizer
                         }
                         if (ExcludeFound == true) continue;
                     }
+                    // ThenDo resets ERROR per file, so an earlier file's error is kept here.
+                    bool FEHLER = ERROR;
                     if (diDest != null)
                     {
                         System.IO.FileInfo Zieldatei = new System.IO.FileInfo(diDest.FullName + "\\" + datei.Name);
                         ThenDo(datei, Zieldatei, job);
                     }
                     else ThenDo(datei, null, job);
+                    if (FEHLER) ERROR = true;
 
                 }
             }
@@ -1098,7 +1113,8 @@ namespace Automizer
         private void ThenDo(FileInfo Quelldatei, FileInfo Zieldatei, if_file job)
         {
             // ERROR is reset per file, so one failed file does not stop the next file's move or
-            // delete. The caller sees only the result of the last file.
+            // delete. CheckIf sets it again afterwards if an earlier file failed, so Zuletzt stays
+            // and the failed file is tried again.
             ERROR = false;
             if (job.Mode == 0 || job.Mode == 1000)   // copy
             {
@@ -1275,29 +1291,30 @@ namespace Automizer
             int blockSize = 0x80000; // 512KB
             try
             {
-                FileStream outStream = new FileStream(target.FullName, FileMode.Create, FileAccess.Write);
+                // The using blocks close both streams also when a read or write fails, so no
+                // handle stays open and the target is not left locked.
+                using (FileStream outStream = new FileStream(target.FullName, FileMode.Create, FileAccess.Write))
                 // FileShare.ReadWrite lets a file that another program still holds open for
                 // writing be copied.
-                FileStream inStream = new FileStream(source.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-
-                long totalBytes = 0;
-                long fileSize = inStream.Length;
-
-                byte[] buffer = new byte[blockSize];
-                int bytesRead;
-                while ((bytesRead = inStream.Read(buffer, 0, blockSize)) > 0)
+                using (FileStream inStream = new FileStream(source.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    outStream.Write(buffer, 0, bytesRead);
-                    totalBytes = totalBytes + bytesRead;
-                    // Progress in percent. For example, 1,048,576 of 4,194,304 bytes gives 25. A
-                    // zero-length file never enters the loop.
-                    var tmp = Convert.ToInt32(((totalBytes * 100) / fileSize));
-                    //here: Fortschritt speichern
-                    if (tmp > 0 & tmp < 100)
-                        job.Fortschritt = tmp;
+                    long totalBytes = 0;
+                    long fileSize = inStream.Length;
+
+                    byte[] buffer = new byte[blockSize];
+                    int bytesRead;
+                    while ((bytesRead = inStream.Read(buffer, 0, blockSize)) > 0)
+                    {
+                        outStream.Write(buffer, 0, bytesRead);
+                        totalBytes = totalBytes + bytesRead;
+                        // Progress in percent. For example, 1,048,576 of 4,194,304 bytes gives 25. A
+                        // zero-length file never enters the loop.
+                        var tmp = Convert.ToInt32(((totalBytes * 100) / fileSize));
+                        //here: Fortschritt speichern
+                        if (tmp > 0 & tmp < 100)
+                            job.Fortschritt = tmp;
+                    }
                 }
-                inStream.Close();
-                outStream.Close();
                 // The timestamp and attributes are copied only after both streams are closed.
                 // Copying them first would let the close overwrite the write time.
                 target.LastWriteTime = source.LastWriteTime;
@@ -1898,7 +1915,7 @@ namespace Automizer
 
             this.PAUSE_DIALOG = true;
             var info = new Info();
-            info.logbox.Text = string.Join(Environment.NewLine, logdatei);
+            lock (logdatei) info.logbox.Text = string.Join(Environment.NewLine, logdatei);
             info.ShowDialog();
             this.PAUSE_DIALOG = false;
         } //Btn_info_Click
@@ -2019,10 +2036,12 @@ namespace Automizer
                 {
                     try
                     {
-                        RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                        Assembly curAssembly = Assembly.GetExecutingAssembly();
-                        rkApp.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
-                        curAssembly = null;
+                        using (RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                        {
+                            Assembly curAssembly = Assembly.GetExecutingAssembly();
+                            rkApp.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
+                            curAssembly = null;
+                        }
                     }
                     catch { }
                 }
@@ -2031,10 +2050,12 @@ namespace Automizer
                     try
                     {
 
-                        RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                        Assembly curAssembly = Assembly.GetExecutingAssembly();
-                        rkApp.DeleteValue(curAssembly.GetName().Name);
-                        curAssembly = null;
+                        using (RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                        {
+                            Assembly curAssembly = Assembly.GetExecutingAssembly();
+                            rkApp.DeleteValue(curAssembly.GetName().Name);
+                            curAssembly = null;
+                        }
                     }
                     catch { }
                 }

@@ -336,15 +336,15 @@ namespace Automizer
 
             foreach (if_file iffile in this.IfFileCollection)
             {
-                if (iffile.IfMode == 1)
+                if (iffile.IfMode == IfMode.hotkey)
                 {
                     // The modifier bits are built to match MOD_ALT=1, MOD_CONTROL=2, MOD_SHIFT=4
                     // and MOD_WIN=8. For example, Ctrl+Shift gives 2+4=6.
                     uint mod = 0;
-                    if (iffile.Option_Alt == true) mod++;
-                    if (iffile.Option_STRG == true) mod = mod + 2;
-                    if (iffile.Option_Shift == true) mod = mod + 4;
-                    if (iffile.Option_Windows == true) mod = mod + 8;
+                    if (iffile.Option_Alt == true) mod = mod + MOD_ALT;
+                    if (iffile.Option_STRG == true) mod = mod + MOD_CONTROL;
+                    if (iffile.Option_Shift == true) mod = mod + MOD_SHIFT;
+                    if (iffile.Option_Windows == true) mod = mod + MOD_WIN;
                     Console.WriteLine("Register HotKey " + iffile.Hotkey.ToString() + " " + mod.ToString());
                     // All hotkey jobs share HOTKEY_ID. Each registration adds one more key
                     // combination for this window. If the same combination is registered twice, or
@@ -466,8 +466,8 @@ namespace Automizer
             {
                 // A job fires for its own serial number, or for every device when the serial is
                 // "alle" or "all".
-                if ((job.IfMode == 3 && SerialNumber == job.USB_SerialNumber) || 
-                    (job.IfMode == 3 && (job.USB_SerialNumber == "alle" || job.USB_SerialNumber == "all")))
+                if ((job.IfMode == IfMode.usb && SerialNumber == job.USB_SerialNumber) || 
+                    (job.IfMode == IfMode.usb && (job.USB_SerialNumber == "alle" || job.USB_SerialNumber == "all")))
                 {
                     // Past 14 days of use, dov stops the whole USB run at the first matching job.
                     // Later jobs in the list are not checked.
@@ -574,10 +574,10 @@ namespace Automizer
 
             // These flags decode the same bit layout used when registering: 1=Alt, 2=Ctrl,
             // 4=Shift, 8=Win.
-            Boolean ALT = ((Modifyer & 1) == 1);
-            Boolean STRG = ((Modifyer & 2) == 2);
-            Boolean UMSCH = ((Modifyer & 4) == 4);
-            Boolean WIN = ((Modifyer & 8) == 8);
+            Boolean ALT = ((Modifyer & MOD_ALT) == MOD_ALT);
+            Boolean STRG = ((Modifyer & MOD_CONTROL) == MOD_CONTROL);
+            Boolean UMSCH = ((Modifyer & MOD_SHIFT) == MOD_SHIFT);
+            Boolean WIN = ((Modifyer & MOD_WIN) == MOD_WIN);
 
 
             DateTime jetzt = System.DateTime.Now;
@@ -586,7 +586,7 @@ namespace Automizer
             {
                 // The job fires only if the key matches and the modifier set is exactly the same.
                 // A job set to Ctrl+A does not fire for Ctrl+Shift+A.
-                if (job.IfMode == 1 && Hotkey == job.Hotkey && ALT == job.Option_Alt && STRG == job.Option_STRG && UMSCH == job.Option_Shift && WIN == job.Option_Windows)
+                if (job.IfMode == IfMode.hotkey && Hotkey == job.Hotkey && ALT == job.Option_Alt && STRG == job.Option_STRG && UMSCH == job.Option_Shift && WIN == job.Option_Windows)
                 {
                     Log("Hotkey betätigt. Aufgabe " + job.Name + " gestartet", true);
                     job.Status = (LANG_DE ? "Starte Aufgabe [Hotkey]" : "Running Task [Hotekey] ");
@@ -632,7 +632,7 @@ namespace Automizer
 
             foreach (if_file job in IfFileCollection)
             {
-                if (job.IfMode == 0)    // Modus geänderte Datei
+                if (job.IfMode == IfMode.changedfile)    // Modus geänderte Datei
                 {
                     if (this.dov > 14)
                     {
@@ -672,19 +672,19 @@ namespace Automizer
                     job.Status = (LANG_DE ? "Pause " : "idle ");
                     job.Fortschritt = 0;
                 }
-                else if (job.IfMode == 2)   //Modus Timer
+                else if (job.IfMode == IfMode.timer)   //Modus Timer
                 {
                     Boolean Ausfuehren = false;
-                    if (job.TimerMode == 0)
+                    if (job.TimerMode == TimerMode.minutes)
                     {
                         // TimerMode 0, 1, 2 and 3 count in minutes, hours, days and months from
                         // Zuletzt. For example, with Zuletzt 10:00 and Timer 15 in minutes, the
                         // job first runs on the tick after 10:15.
                         if (jetzt > job.Zuletzt.AddMinutes(job.Timer)) Ausfuehren = true;
                     }
-                    else if (job.TimerMode == 1) { if (jetzt > job.Zuletzt.AddHours(job.Timer)) Ausfuehren = true; }
-                    else if (job.TimerMode == 2) { if (jetzt > job.Zuletzt.AddDays(job.Timer)) Ausfuehren = true; }
-                    else if (job.TimerMode == 3) { if (jetzt > job.Zuletzt.AddMonths(job.Timer)) Ausfuehren = true; }
+                    else if (job.TimerMode == TimerMode.hours) { if (jetzt > job.Zuletzt.AddHours(job.Timer)) Ausfuehren = true; }
+                    else if (job.TimerMode == TimerMode.days) { if (jetzt > job.Zuletzt.AddDays(job.Timer)) Ausfuehren = true; }
+                    else if (job.TimerMode == TimerMode.months) { if (jetzt > job.Zuletzt.AddMonths(job.Timer)) Ausfuehren = true; }
                     Console.WriteLine(jetzt.ToString() + " " + job.Zuletzt.AddMinutes(job.Timer).ToString());
                     if (Ausfuehren)
                     {
@@ -795,12 +795,12 @@ namespace Automizer
 
                         // Option_Exists 0 skips an existing target. 1 picks a free numbered name.
                         // Any other value overwrites it.
-                        if (job.Option_Exists == 0 && System.IO.File.Exists(Zieldatei))
+                        if (job.Option_Exists == Option_Exists.skip && System.IO.File.Exists(Zieldatei))
                         {
                             Log("skipping");
                             return;
                         }
-                        if (job.Option_Exists == 1) Zieldatei = GetFreeFilename(Zieldatei);
+                        if (job.Option_Exists == Option_Exists.rename) Zieldatei = GetFreeFilename(Zieldatei);
 
                         using (ZipFile zip = new ZipFile())
                         {
@@ -870,7 +870,7 @@ namespace Automizer
             else if (job.Mode >= 4000 && job.Mode < 5000)
             {
                 // A folder-change job acts only when BuildFileList finds a new or changed file.
-                if (job.IfMode == 0 && BuildFileList(new List<FileInfo>(), diSrc, job).Count == 0) return;
+                if (job.IfMode == IfMode.changedfile && BuildFileList(new List<FileInfo>(), diSrc, job).Count == 0) return;
                 if (job.Mode == 4000)
                 {
                     Log("Starte Explorer");
@@ -1119,23 +1119,23 @@ namespace Automizer
             if (job.Mode == 0 || job.Mode == 1000)   // copy
             {
                 job.Status = (LANG_DE ? "Kopiere " + System.IO.Path.GetFileName(Quelldatei.FullName) : "copy file " + System.IO.Path.GetFileName(Quelldatei.FullName));
-                if (job.Option_Exists == 0 && System.IO.File.Exists(Zieldatei.FullName))
+                if (job.Option_Exists == Option_Exists.skip && System.IO.File.Exists(Zieldatei.FullName))
                 {
                     Log("skipping");
                     return;
                 }
-                if (job.Option_Exists == 1) FileCopy(Quelldatei, new System.IO.FileInfo(GetFreeFilename(Zieldatei.FullName)), job);
+                if (job.Option_Exists == Option_Exists.rename) FileCopy(Quelldatei, new System.IO.FileInfo(GetFreeFilename(Zieldatei.FullName)), job);
                 else FileCopy(Quelldatei, Zieldatei, job);
             }
             else if (job.Mode == 1 || job.Mode == 1001)  // Move
             {
                 job.Status = (LANG_DE ? "Verschiebe " + System.IO.Path.GetFileName(Quelldatei.FullName) : "move file " + System.IO.Path.GetFileName(Quelldatei.FullName));
-                if (job.Option_Exists == 0 && System.IO.File.Exists(Zieldatei.FullName))
+                if (job.Option_Exists == Option_Exists.skip && System.IO.File.Exists(Zieldatei.FullName))
                 {
                     Log("skipping");
                     return;
                 }
-                else if (job.Option_Exists == 1) FileCopy(Quelldatei, new System.IO.FileInfo(GetFreeFilename(Zieldatei.FullName)), job);
+                else if (job.Option_Exists == Option_Exists.rename) FileCopy(Quelldatei, new System.IO.FileInfo(GetFreeFilename(Zieldatei.FullName)), job);
                 else FileCopy(Quelldatei, Zieldatei, job);
 
                 // The source is deleted only after FileCopy finished without setting ERROR.
@@ -1204,12 +1204,12 @@ namespace Automizer
                 // "report.pdf" becomes "report.pdf.zip".
                 String ZielDatei = Zieldatei.FullName + ".zip";
 
-                if (job.Option_Exists == 0 && System.IO.File.Exists(ZielDatei))
+                if (job.Option_Exists == Option_Exists.skip && System.IO.File.Exists(ZielDatei))
                 {
                     Log("skipping");
                     return;
                 }
-                if (job.Option_Exists == 1) ZielDatei = GetFreeFilename(ZielDatei);
+                if (job.Option_Exists == Option_Exists.rename) ZielDatei = GetFreeFilename(ZielDatei);
 
                 using (ZipFile zip = new ZipFile())
                 {
@@ -1538,13 +1538,13 @@ namespace Automizer
 
                     foreach (if_file iffile in this.IfFileCollection)
                     {
-                        if (iffile.IfMode == 1)
+                        if (iffile.IfMode == IfMode.hotkey)
                         {
                             uint mod = 0;
-                            if (iffile.Option_Alt == true) mod ++;
-                            if (iffile.Option_STRG == true) mod = mod +2;
-                            if (iffile.Option_Shift == true) mod = mod + 4;
-                            if (iffile.Option_Windows == true) mod = mod + 8;
+                            if (iffile.Option_Alt == true) mod = mod + MOD_ALT;
+                            if (iffile.Option_STRG == true) mod = mod + MOD_CONTROL;
+                            if (iffile.Option_Shift == true) mod = mod + MOD_SHIFT;
+                            if (iffile.Option_Windows == true) mod = mod + MOD_WIN;
                             Console.WriteLine("Register HotKey " + iffile.Hotkey.ToString() + " " + mod.ToString() );
                             if (!RegisterHotKey(this._windowHandle, HOTKEY_ID, mod, (uint)iffile.Hotkey))
                             {
@@ -1616,7 +1616,7 @@ namespace Automizer
             Aufgabe.Ordner_Ziel = Konfiguationsdialog2.tb_OrdnerZiel.Text;
             Aufgabe.Option_Exists = Konfiguationsdialog2.sb_Exists.SelectedIndex;
 
-            if (Aufgabe.IfMode != 0)
+            if (Aufgabe.IfMode != IfMode.changedfile)
                 Aufgabe.Option_Unterordner = Konfiguationsdialog2.ts_Unterordner.IsOn;
 
             var auswahl = (Konfiguationsdialog2.sb_AuswahlAktion.SelectedItem as ListBoxItem).Name;
@@ -1712,12 +1712,12 @@ namespace Automizer
                 Aufgabe.Info_Then = "Windows Ruhemodus aktivieren";
             }
 
-            if (Aufgabe.IfMode == 0)
+            if (Aufgabe.IfMode == IfMode.changedfile)
             {
                 Aufgabe.Info_If = "Änderung in Ordner " + Aufgabe.Ordner_Original;
                 Aufgabe.Info_Icon = "FolderSolid";
             }
-            else if (Aufgabe.IfMode == 1)
+            else if (Aufgabe.IfMode == IfMode.hotkey)
             {
                 Aufgabe.Info_If = "Hotkey [";
                 if (Konfiguationsdialog1.sb_Key.SelectedIndex > 0) { Aufgabe.Info_If += Konfiguationsdialog1.sb_Key.SelectedValue; }
@@ -1733,16 +1733,16 @@ namespace Automizer
                 Aufgabe.Info_Icon = "KeyboardSolid";
 
             }
-            else if (Aufgabe.IfMode == 2)
+            else if (Aufgabe.IfMode == IfMode.timer)
             {
                 Aufgabe.Info_If = "Alle " + Aufgabe.Timer.ToString();
-                if (Aufgabe.TimerMode == 0) { Aufgabe.Info_If += " Minuten"; }
-                else if (Aufgabe.TimerMode == 1) { Aufgabe.Info_If += " Stunden"; }
-                else if (Aufgabe.TimerMode == 2) { Aufgabe.Info_If += " Tage"; }
-                else if (Aufgabe.TimerMode == 3) { Aufgabe.Info_If += " Monate"; }
+                if (Aufgabe.TimerMode == TimerMode.minutes) { Aufgabe.Info_If += " Minuten"; }
+                else if (Aufgabe.TimerMode == TimerMode.hours) { Aufgabe.Info_If += " Stunden"; }
+                else if (Aufgabe.TimerMode == TimerMode.days) { Aufgabe.Info_If += " Tage"; }
+                else if (Aufgabe.TimerMode == TimerMode.months) { Aufgabe.Info_If += " Monate"; }
                 Aufgabe.Info_Icon = "HourglassEndSolid";
             }
-            else if (Aufgabe.IfMode == 3)
+            else if (Aufgabe.IfMode == IfMode.usb)
             {
                 Aufgabe.Info_If = "USB Device";
                 Aufgabe.Info_Icon = "HddSolid";
@@ -1884,13 +1884,13 @@ namespace Automizer
 
                     foreach (if_file iffile in this.IfFileCollection)
                     {
-                        if (iffile.IfMode == 1)
+                        if (iffile.IfMode == IfMode.hotkey)
                         {
                             uint mod = 0;
-                            if (iffile.Option_Alt == true) mod++;
-                            if (iffile.Option_STRG == true) mod = mod + 2;
-                            if (iffile.Option_Shift == true) mod = mod + 4;
-                            if (iffile.Option_Windows == true) mod = mod + 8;
+                            if (iffile.Option_Alt == true) mod = mod + MOD_ALT;
+                            if (iffile.Option_STRG == true) mod = mod + MOD_CONTROL;
+                            if (iffile.Option_Shift == true) mod = mod + MOD_SHIFT;
+                            if (iffile.Option_Windows == true) mod = mod + MOD_WIN;
                             Console.WriteLine("Register HotKey " + iffile.Hotkey.ToString() + " " + mod.ToString());
                             if (!RegisterHotKey(this._windowHandle, HOTKEY_ID, mod, (uint)iffile.Hotkey))
                             {
@@ -2155,13 +2155,13 @@ namespace Automizer
 
                 foreach (if_file iffile in this.IfFileCollection)
                 {
-                    if (iffile.IfMode == 1)
+                    if (iffile.IfMode == IfMode.hotkey)
                     {
                         uint mod = 0;
-                        if (iffile.Option_Alt == true) mod++;
-                        if (iffile.Option_STRG == true) mod = mod + 2;
-                        if (iffile.Option_Shift == true) mod = mod + 4;
-                        if (iffile.Option_Windows == true) mod = mod + 8;
+                        if (iffile.Option_Alt == true) mod = mod + MOD_ALT;
+                        if (iffile.Option_STRG == true) mod = mod + MOD_CONTROL;
+                        if (iffile.Option_Shift == true) mod = mod + MOD_SHIFT;
+                        if (iffile.Option_Windows == true) mod = mod + MOD_WIN;
                         Console.WriteLine("Register HotKey " + iffile.Hotkey.ToString() + " " + mod.ToString());
                         if (!RegisterHotKey(this._windowHandle, HOTKEY_ID, mod, (uint)iffile.Hotkey))
                         {

@@ -27,7 +27,7 @@ namespace Automizer
             // IfMode 0 is the file-change trigger. In that case the source folder and its filters
             // belong to the trigger, so this dialog locks or hides them (see
             // SplitButton_SelectionChanged).
-            if (Aufgabe.IfMode == 0) FILEOP = true;
+            if (Aufgabe.IfMode == IfMode.changedfile) FILEOP = true;
 
             InitializeComponent();
 
@@ -38,19 +38,19 @@ namespace Automizer
             topStyle.Setters.Add(new Setter(Border.VisibilityProperty, Visibility.Collapsed));
             this.tabControl.ItemContainerStyle = topStyle;
 
-            if (Aufgabe.IfMode == 0)
+            if (Aufgabe.IfMode == IfMode.changedfile)
             {
                 lb_Title.Content = "Wenn Dateien im Quellordner erstellt oder geändert wurden, dann führe folgende Aktion aus";
             }
-            else if (Aufgabe.IfMode == 1)
+            else if (Aufgabe.IfMode == IfMode.hotkey)
             {
                 lb_Title.Content = "Wenn eine Tastenkombination getätigt wurde, dann führe folgende Aktion aus";
             }
-            else if (Aufgabe.IfMode == 2)
+            else if (Aufgabe.IfMode == IfMode.timer)
             {
                 lb_Title.Content = "Wenn eine Zeitspanne abgelaufen ist, dann führe folgende Aktion aus";
             }
-            else if (Aufgabe.IfMode == 3)
+            else if (Aufgabe.IfMode == IfMode.usb)
             {
                 lb_Title.Content = "Wenn ein USB Gerät verbunden wurde, dann führe folgende Aktion aus";
             }

@@ -247,7 +247,6 @@ namespace Automizer
                         Assembly curAssembly = Assembly.GetExecutingAssembly();
                         // The Run entry starts the program with the argument "autostart" at logon.
                         rkApp.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
-                        curAssembly = null;
                     }
                 }
                 catch { }
@@ -263,7 +262,6 @@ namespace Automizer
                         // If the value does not exist, DeleteValue throws, and the empty catch ignores
                         // it.
                         rkApp.DeleteValue(curAssembly.GetName().Name);
-                        curAssembly = null;
                     }
                 }
                 catch { }
@@ -329,7 +327,7 @@ namespace Automizer
         {
             base.OnSourceInitialized(e);
 
-            WindowInteropHelper wih = new WindowInteropHelper((Window)this);
+            WindowInteropHelper wih = new WindowInteropHelper(this);
             _windowHandle = wih.Handle;
             _source = HwndSource.FromHwnd(_windowHandle);
             _source.AddHook(HwndHook);
@@ -2040,7 +2038,6 @@ namespace Automizer
                         {
                             Assembly curAssembly = Assembly.GetExecutingAssembly();
                             rkApp.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
-                            curAssembly = null;
                         }
                     }
                     catch { }
@@ -2054,7 +2051,6 @@ namespace Automizer
                         {
                             Assembly curAssembly = Assembly.GetExecutingAssembly();
                             rkApp.DeleteValue(curAssembly.GetName().Name);
-                            curAssembly = null;
                         }
                     }
                     catch { }

@@ -107,7 +107,7 @@ namespace Automizer
                     // it.
                     if(sb_Auswahl.SelectedIndex == 3)
                     {
-                        if (lb_USB.Text.ToString() == "alle" || lb_USB.Text.ToString() == "all" || lb_USB.Text.ToString() == "")
+                        if (lb_USB.Text == "alle" || lb_USB.Text == "all" || lb_USB.Text == "")
                         {
                             lb_USB.Text = device.SerialNumber;
                         }

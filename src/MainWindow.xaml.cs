@@ -428,7 +428,7 @@ namespace Automizer
             return pfad + " (" + z.ToString() + ")" + erweiterung;
         } //GetFreeFilename
 
-        void SomeAction()
+        void RestoreWindow()
         {
             this.WindowState = WindowState.Normal;
         }
@@ -482,11 +482,11 @@ namespace Automizer
                         if (LANG_DE) new NotificationManager().Show(
                           "Automizer",
                           "Testphase beendet!  Wenn Ihnen das Programm gefällt, können Sie es gerne unter https://www.vendor-shop.example/ erwerben.",
-                          NotificationType.Information, "", onClick: () => SomeAction());
+                          NotificationType.Information, "", onClick: () => RestoreWindow());
                         else new NotificationManager().Show(
                           "Automizer",
                           "Test phase finished! If you like Backup Builder, you can buy it on https://www.vendor-shop-intl.example/ .",
-                          NotificationType.Information, "", onClick: () => SomeAction());
+                          NotificationType.Information, "", onClick: () => RestoreWindow());
                         return;
                     }
                     else
@@ -559,11 +559,11 @@ namespace Automizer
                 if (LANG_DE) new NotificationManager().Show(
                   "Automizer",
                   "Testphase beendet!  Wenn Ihnen das Programm gefällt, können Sie es gerne unter https://www.vendor-shop.example/ erwerben.",
-                  NotificationType.Information, "", onClick: () => SomeAction());
+                  NotificationType.Information, "", onClick: () => RestoreWindow());
                 else new NotificationManager().Show(
                   "Automizer",
                   "Test phase finished! If you like Backup Builder, you can buy it on https://www.vendor-shop-intl.example/ .",
-                  NotificationType.Information, "", onClick: () => SomeAction());
+                  NotificationType.Information, "", onClick: () => RestoreWindow());
                 
                 return;
             }
@@ -699,11 +699,11 @@ namespace Automizer
                             if (LANG_DE) new NotificationManager().Show(
                               "Automizer",
                               "Testphase beendet!  Wenn Ihnen das Programm gefällt, können Sie es gerne unter https://www.vendor-shop.example/ erwerben.",
-                              NotificationType.Information, "", onClick: () => SomeAction());
+                              NotificationType.Information, "", onClick: () => RestoreWindow());
                             else new NotificationManager().Show(
                               "Automizer",
                               "Test phase finished! If you like Backup Builder, you can buy it on https://www.vendor-shop-intl.example/ .",
-                              NotificationType.Information, "", onClick: () => SomeAction());
+                              NotificationType.Information, "", onClick: () => RestoreWindow());
                             
                             return;
                         }
@@ -847,7 +847,7 @@ namespace Automizer
                         new NotificationManager().Show(
                             "Automizer - " + job.Name,
                             "Dateien wurden geändert oder erstellt " + namen,
-                            NotificationType.Information, "", new TimeSpan(0, 0, 10), onClick: () => SomeAction());
+                            NotificationType.Information, "", new TimeSpan(0, 0, 10), onClick: () => RestoreWindow());
                     }
                     else if (job.Mode == 2003)
                     {
@@ -861,7 +861,7 @@ namespace Automizer
                         new NotificationManager().Show(
                             "Automizer - " + job.Name,
                             "Dateien wurden geändert oder erstellt " + namen,
-                            NotificationType.Information, "", TimeSpan.MaxValue, onClick: () => SomeAction());
+                            NotificationType.Information, "", TimeSpan.MaxValue, onClick: () => RestoreWindow());
                     }
                 }
             }
@@ -888,7 +888,7 @@ namespace Automizer
                     new NotificationManager().Show(
                             "Automizer",
                             "Event " + job.Name,
-                            NotificationType.Information, "", new TimeSpan(0, 0, 10), onClick: () => SomeAction());
+                            NotificationType.Information, "", new TimeSpan(0, 0, 10), onClick: () => RestoreWindow());
     
                 }
                 else if (job.Mode == 4003)
@@ -897,7 +897,7 @@ namespace Automizer
                     new NotificationManager().Show(
                             "Automizer",
                             "Event " + job.Name,
-                            NotificationType.Information, "", TimeSpan.MaxValue, onClick: () => SomeAction());          
+                            NotificationType.Information, "", TimeSpan.MaxValue, onClick: () => RestoreWindow());          
                 }
                 else if (job.Mode == 4004)
                 {
@@ -1238,7 +1238,7 @@ namespace Automizer
                 new NotificationManager().Show(
                     "Automizer - " + job.Name,
                     "Eine Datei wurde geändert oder erstellt " + Quelldatei.Name,
-                    NotificationType.Information, "", new TimeSpan(0, 0, 10), onClick: () => SomeAction());
+                    NotificationType.Information, "", new TimeSpan(0, 0, 10), onClick: () => RestoreWindow());
             } else if (job.Mode == 9)
             {
                 Log("File Message");
@@ -1246,7 +1246,7 @@ namespace Automizer
                 new NotificationManager().Show(
                     "Automizer - " + job.Name,
                     "Eine Datei wurde geändert oder erstellt " + Quelldatei.Name,
-                    NotificationType.Information, "", TimeSpan.MaxValue, onClick: () => SomeAction());          
+                    NotificationType.Information, "", TimeSpan.MaxValue, onClick: () => RestoreWindow());          
             }
 
         }
@@ -1489,7 +1489,7 @@ namespace Automizer
             base.OnClosed(e);
         }
 
-        private void Btn_NewBackup_Click(object sender, RoutedEventArgs e)
+        private void Btn_New_Click(object sender, RoutedEventArgs e)
         {
             // PAUSE_DIALOG keeps every trigger from running while a job is being edited.
             this.PAUSE_DIALOG = true;
@@ -1553,7 +1553,7 @@ namespace Automizer
                 }
             }
             this.PAUSE_DIALOG = false;
-        } //Btn_NewBackup_Click
+        } //Btn_New_Click
 
         private if_file BuildAufgabe(if_file Aufgabe, job_konfig Konfiguationsdialog1, job_konfig_then Konfiguationsdialog2)
         {

@@ -91,7 +91,7 @@ namespace Automizer
                 this.sb_TimerArt.Items.Add("month");
             }
             this.sb_TimerArt.SelectedIndex = 0;
-            this.lb_InfoPauseBackup.Content = (LANG_DE == true ? "automatische Ausführung alle " : "automatic execution every ") + ud_Timer.Value.ToString();
+            this.lb_InfoTimer.Content = (LANG_DE == true ? "automatische Ausführung alle " : "automatic execution every ") + ud_Timer.Value.ToString();
 
 
 
@@ -130,18 +130,18 @@ namespace Automizer
             }
         }
 
-        private void UD_PauseBackup_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double?> e)
+        private void Ud_Timer_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double?> e)
         {
             // ValueChanged can fire during InitializeComponent before the label is created.
-            if (lb_InfoPauseBackup == null)
+            if (lb_InfoTimer == null)
                 return;
             // A value of zero clears the info text in both languages.
             if ( this.ud_Timer.Value == 0)
             {
-                this.lb_InfoPauseBackup.Content = LANG_DE == true ? "" : "";
+                this.lb_InfoTimer.Content = LANG_DE == true ? "" : "";
             } else
             {
-                this.lb_InfoPauseBackup.Content = (LANG_DE == true ? "automatische Ausführung alle " : "automatic execution every ") + ud_Timer.Value.ToString();
+                this.lb_InfoTimer.Content = (LANG_DE == true ? "automatische Ausführung alle " : "automatic execution every ") + ud_Timer.Value.ToString();
             }
         }
 

@@ -120,7 +120,7 @@ namespace Automizer
 
         }
 
-        private void SplitButton_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void Sb_Auswahl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Selection can change during InitializeComponent before tabControl exists, hence the
             // null check.
@@ -146,7 +146,7 @@ namespace Automizer
         }
 
 
-        private async void Button_Click(object sender, RoutedEventArgs e)
+        private async void Btn_DialogOk_Click(object sender, RoutedEventArgs e)
         {
             // Only an empty name is rejected; a name of spaces passes, since the input filter
             // allows whitespace.
@@ -320,7 +320,7 @@ namespace Automizer
             }
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void ResetUSB_Click(object sender, RoutedEventArgs e)
         {
             // Resets to "alle" in every language; the device handler accepts "alle", "all" or
             // empty as "no device chosen".

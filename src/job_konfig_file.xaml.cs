@@ -29,7 +29,7 @@ namespace Automizer
             InitializeComponent();
         }
 
-        private async void Button_Click(object sender, RoutedEventArgs e)
+        private async void Btn_DialogOk_Click(object sender, RoutedEventArgs e)
         {
             // Only emptiness is checked here; whether the folder exists is not tested in this
             // window.

@@ -26,14 +26,14 @@ namespace Automizer
 
             // IfMode 0 is the file-change trigger. In that case the source folder and its filters
             // belong to the trigger, so this dialog locks or hides them (see
-            // SplitButton_SelectionChanged).
+            // Sb_AuswahlAktion_SelectionChanged).
             if (Aufgabe.IfMode == IfMode.changedfile) FILEOP = true;
 
             InitializeComponent();
 
             // Collapsing every tab header leaves the user no way to switch tabs by hand. The
             // visible settings page is chosen only through tabControl.SelectedIndex in
-            // SplitButton_SelectionChanged.
+            // Sb_AuswahlAktion_SelectionChanged.
             var topStyle = new Style();
             topStyle.Setters.Add(new Setter(Border.VisibilityProperty, Visibility.Collapsed));
             this.tabControl.ItemContainerStyle = topStyle;
@@ -103,7 +103,7 @@ namespace Automizer
         /// controls without undoing the choices made for a previous selection. The null checks let
         /// the handler run while some named elements are still unassigned.
         /// </summary>
-        private void SplitButton_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void Sb_AuswahlAktion_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if ((sb_AuswahlAktion.SelectedItem as ListBoxItem)?.Name == null)
             {
@@ -327,7 +327,7 @@ namespace Automizer
             }
         }
 
-        private async void Button_Click(object sender, RoutedEventArgs e)
+        private async void Btn_DialogOk_Click(object sender, RoutedEventArgs e)
         {
             // Indices refer to the position of the item in sb_AuswahlAktion. 0 to 8 are the first
             // nine entries, the file actions and "explorer", which read the source folder. Moving
@@ -426,7 +426,7 @@ namespace Automizer
         }
 
         // neuer Import Filter hinzufügen
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void AddInclude_Click(object sender, RoutedEventArgs e)
         {
             // An empty or cancelled input adds nothing. Duplicates are not checked, so the same
             // text can appear twice in the include list.
@@ -438,7 +438,7 @@ namespace Automizer
         }
 
         // Filter aus Liste löschen
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void RemoveInclude_Click(object sender, RoutedEventArgs e)
         {
             // Nothing is selected when SelectedIndex is -1, so removing is skipped.
             if (lb_Include.SelectedIndex < 0) return;
@@ -446,7 +446,7 @@ namespace Automizer
             lb_Include.Items.RemoveAt(lb_Include.SelectedIndex);
         }
         // neuer Ausschluss Filter hinzufügen
-        private void Button_Click_3(object sender, RoutedEventArgs e)
+        private void AddExclude_Click(object sender, RoutedEventArgs e)
         {
             // Same rules as the include list: empty input is ignored and duplicates are kept.
             string eingabe = (LANG_DE == true) ? DialogManager.ShowModalInputExternal(this, "Text hinzufügen", "Bitte geben Sie einen Text an, der nicht im Dateinamen enthalten sein darf. Sie können auch eine Dateiendung angeben, damit bestimmte Dateitypen ausgeschlossen werden (Beispiel: .jpg für JPG Dateien). Groß-/Kleinschreibung wird nicht berücksichtigt.") : DialogManager.ShowModalInputExternal(this, "Add text", "Please enter text which may not be included in the file name. You can also specify a file extension to exclude file types (Example: .jpg for JPG Files). Case is not considered.");
@@ -457,7 +457,7 @@ namespace Automizer
         }
 
         // Ausschluss Filter aus Liste löschen
-        private void Button_Click_4(object sender, RoutedEventArgs e)
+        private void RemoveExclude_Click(object sender, RoutedEventArgs e)
         {
             if (lb_Exclude.SelectedIndex < 0) return;
 
@@ -487,10 +487,10 @@ namespace Automizer
         }
 
         // Anwendung 2 suchen
-        private void Button_Click_5(object sender, RoutedEventArgs e)
+        private void Bt_AuswahlPrg_Click(object sender, RoutedEventArgs e)
         {
-            // Serves the "Anwendung" tab. Button_Click_6 does the same for the program field on
-            // the file tab.
+            // Serves the "Anwendung" tab. Bt_AuswahlPrg1_Click does the same for the program field
+            // on the file tab.
             var openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
 
             openFileDialog1.FileName = prg_Name.Text;
@@ -502,7 +502,7 @@ namespace Automizer
             }
         }
         // Anwendung 1 suchen
-        private void Button_Click_6(object sender, RoutedEventArgs e)
+        private void Bt_AuswahlPrg1_Click(object sender, RoutedEventArgs e)
         {
             var openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
 
@@ -516,7 +516,7 @@ namespace Automizer
         }
 
         // ordner1 einsetzen
-        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        private void UsbDriveOriginal_Click(object sender, RoutedEventArgs e)
         {
             // Inserts the placeholder at the caret position, so it can be placed in front of a
             // path such as "[[USBDRIVE]]\Fotos". Existing text is kept.
@@ -524,7 +524,7 @@ namespace Automizer
         }
 
         // ordner2 einsetzen
-        private void MenuItem_Click_1(object sender, RoutedEventArgs e)
+        private void UsbDriveZiel_Click(object sender, RoutedEventArgs e)
         {
             // Same placeholder as for the source folder, inserted at the caret of the destination
             // box.
@@ -532,7 +532,7 @@ namespace Automizer
         }
 
         // gefundendatei einsetzen
-        private void MenuItem_Click_2(object sender, RoutedEventArgs e)
+        private void Filename_Click(object sender, RoutedEventArgs e)
         {
             // Inserts the file-name placeholder into the parameters of "Dateien mit Anwendung
             // öffnen", at the caret.

@@ -31,8 +31,8 @@ namespace Automizer.Tests
         [Fact]
         public void Action_list_opens_on_copy()
         {
-            // BuildAufgabe and SplitButton_SelectionChanged read the selected item's name: with
-            // nothing selected, OK ends the program and the trigger's locks are never applied.
+            // BuildAufgabe and Sb_AuswahlAktion_SelectionChanged read the selected item's name:
+            // with nothing selected, OK ends the program and the trigger's locks are never applied.
             var actions = Named("sb_AuswahlAktion");
             var start = actions.Elements().ElementAt((int?)actions.Attribute("SelectedIndex") ?? -1);
 

@@ -116,7 +116,7 @@ namespace Automizer
             if (sb_AuswahlAktion.SelectedIndex < 0) return;
 
             if (lb_Ordner != null) lb_Ordner.Content = "Quellordner";
-            if (lb_Ordner != null) lbZielordner.Content = "Zielordner";
+            if (lbZielordner != null) lbZielordner.Content = "Zielordner";
             if (tb_OrdnerOriginal != null) tb_OrdnerOriginal.IsEnabled = true;
             if (bt_AuswahlOriginal != null) bt_AuswahlOriginal.IsEnabled = true;
             if (lbi_1 != null) lbi_1.Visibility = Visibility.Visible;
